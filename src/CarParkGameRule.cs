@@ -547,10 +547,10 @@ public class CarParkGameRule : MonoBehaviour {
         // not.
         Main.Sington().GetNowLevelData(Main.Sington().GetUserData().nowlevel + 1).isunlcok = true;
 
-        // The goods bonus shown uses completeGoods, but the coins added use nowGoods; the two can
-        // differ when the goods count changes after CheckGoodsCount.
+        // The goods bonus counts the goods delivered at CheckGoodsCount, on screen and in the coins
+        // added alike.
         uiCtrl.SetWinInfo(starBonus, completeGoods * currentLevelGoodsRation, "x" + starBonusCount, "x" + completeGoods, "x" + Main.Sington().GetNowLevelData(level).money, "x" + currentLevelGoodsRation);
-        Main.Sington().GetUserData().money += starBonus + nowGoods * currentLevelGoodsRation;
+        Main.Sington().GetUserData().money += starBonus + completeGoods * currentLevelGoodsRation;
 
         DOVirtual.DelayedCall(totleWaitTime, () =>
         {

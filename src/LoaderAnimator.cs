@@ -132,6 +132,7 @@ public class LoaderAnimator : MonoBehaviour
         targetAiPosition.position = trashMasterRoot.position + trashMasterRoot.forward * targetOffset;
         // Detaching keeps the goal fixed in the world as the car moves.
         targetAiPosition.parent = null;
+        RotationWheel(targetOffset, moveDuration);
         loaderJointAnimator.aiControl.BeginMoveTargetPosition(targetAiPosition, forwardAndBackwardPointCondition, FinishCarForward);
     }
 
@@ -171,6 +172,7 @@ public class LoaderAnimator : MonoBehaviour
         targetOpenContainerPosition.y = trashMasterRoot.position.y;
         targetAiPosition.position = targetOpenContainerPosition;
         targetAiPosition.parent = null;
+        RotationWheel(-targetOffset, moveDuration);
         loaderJointAnimator.aiControl.BeginMoveTargetPosition(targetAiPosition, forwardAndBackwardPointCondition, FinishCarBackward);
         carForwardOrBackward = true;
     }

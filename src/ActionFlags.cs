@@ -1,0 +1,6 @@
+public enum ActionFlags
+{
+    None,
+    LoadObject,
+    UnloadObject,
+}
