@@ -53,7 +53,7 @@ public class GameScene
     static Text Label(string name, GameObject parent) => Make(name, parent).AddComponent<Text>();
 
     // A button is named after the public method of CarParkGameRule or Coins that it calls.
-    static Button Buttons(GameObject parent, params string[] methods) => methods.Select(m => Make(m, parent).AddComponent<Button>()).Last();
+    static Button Buttons(GameObject parent, params string[] methods) => methods.Select(m => Make(m, parent).AddComponent<Button>()).ToArray().Last();
 
     static SmoothFollowData View(string name, float distance, float height, bool isFirstPerson = false)
     {
