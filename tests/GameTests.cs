@@ -46,7 +46,7 @@ public class GameTests
     }
 
     // Runs frames until done, at most 20 s; the seconds it took.
-    static float RunUntil(Func<bool> done)
+    public static float RunUntil(Func<bool> done)
     {
         float seconds = 0;
         for (; !done() && seconds < 20; seconds += Host.Step)
