@@ -57,6 +57,21 @@ public abstract class JointItem:MonoBehaviour
     public abstract void BeginAction(int direction, Action<GameObject> callBack);
     public abstract void EndAction();
     public abstract void FreshItem();
+
+    public float GetCurrentValue()
+    {
+        if (xAxis)
+        {
+            return actionCurrentValue.x;
+        }else if (yAxis)
+        {
+            return actionCurrentValue.y;
+        }
+        else
+        {
+            return actionCurrentValue.z;
+        }
+    }
 }
 
 /// <summary>
@@ -521,21 +536,6 @@ public class HydraulicItem : JointItem
             actionCurrentValue.z = targetValue;
         }
         itemSupportRoot.localPosition = actionCurrentValue;
-    }
-
-    public float GetCurrentValue()
-    {
-        if (xAxis)
-        {
-            return actionCurrentValue.x;
-        }else if (yAxis)
-        {
-            return actionCurrentValue.y;
-        }
-        else
-        {
-            return actionCurrentValue.z;
-        }
     }
 
     /// <summary>

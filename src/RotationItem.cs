@@ -87,19 +87,6 @@ public class RotationItem : JointItem
         transform.localRotation = Quaternion.Euler(actionCurrentValue);
     }
 
-    public float GetCurrentValue()
-    {
-        if (xAxis)
-        {
-            return actionCurrentValue.x;
-        }
-        else if (yAxis)
-        {
-            return actionCurrentValue.y;
-        }
-        return actionCurrentValue.z;
-    }
-
     public void SetCurrentValue(float targetValue)
     {
         if (xAxis)

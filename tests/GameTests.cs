@@ -260,6 +260,8 @@ public class GameTests
         data.nowStars = 1;
         rule.time = 60;
         scene.Command("click PressUnloadBtn");
+        // The tipper drops the goods out of the bed; the bonus counts those delivered at UnloadThings.
+        scene.Command("drop 2");
         Host.Run(4);
 
         CarParkUICtrl ui = rule.uiCtrl;
