@@ -221,12 +221,13 @@ public class GameScene
         return new JointItemConfigure { item = item, targetLimit = new Vector2(min, max), targetDirection = direction, targetTime = time };
     }
 
+    static GoodTriger Bed => GameObject.Find("GoodTriger").GetComponent<GoodTriger>();
+
     public void Command(string line)
     {
         string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
         float number = 0;
         bool hasNumber = words.Length > 1 && float.TryParse(words[1], NumberStyles.Float, CultureInfo.InvariantCulture, out number);
-        GoodTriger goodTriger = GameObject.Find("GoodTriger").GetComponent<GoodTriger>();
         string command = words.Length > 0 ? words[0] : "";
         if (command == "wait" && hasNumber)
         {
@@ -242,6 +243,7 @@ public class GameScene
         }
         else if (command == "goods" && hasNumber)
         {
+            GoodTriger goodTriger = Bed;
             for (int i = 0; i < (int)number; i++)
             {
                 Collider good = Make("Good", goodTriger.gameObject).AddComponent<Collider>();
@@ -251,6 +253,7 @@ public class GameScene
         }
         else if (command == "drop" && hasNumber)
         {
+            GoodTriger goodTriger = Bed;
             foreach (Collider good in goodTriger.goods.AsEnumerable().Reverse().Take((int)number).ToArray())
             {
                 goodTriger.SendMessage("OnTriggerExit", good);

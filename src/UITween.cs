@@ -11,28 +11,29 @@ public class UITween : MonoBehaviour
 
     void Awake()
     {
-        tweens.RemoveAll(tween => tween == null);
         tweens.Add(this);
     }
 
     public static void ShowTween(string name)
     {
-        foreach (UITween tween in tweens.FindAll(tween => tween != null && tween.tweenName == name))
-        {
-            tween.gameObject.SetActive(true);
-        }
+        SetActive(name, true);
     }
 
     public static void HideTween(string name)
     {
-        foreach (UITween tween in tweens.FindAll(tween => tween != null && tween.tweenName == name))
-        {
-            tween.gameObject.SetActive(false);
-        }
+        SetActive(name, false);
     }
 
     public static void SetTweenHide(string name)
     {
         HideTween(name);
+    }
+
+    private static void SetActive(string name, bool active)
+    {
+        foreach (UITween tween in tweens.FindAll(tween => tween != null && tween.tweenName == name))
+        {
+            tween.gameObject.SetActive(active);
+        }
     }
 }

@@ -49,8 +49,6 @@ namespace UnityEngine
             Vector3 delta = target - current;
             return delta.magnitude <= maxDistanceDelta ? target : current + delta.normalized * maxDistanceDelta;
         }
-
-        public override string ToString() => $"({x:0.00}, {y:0.00}, {z:0.00})";
     }
 
     public struct Quaternion
