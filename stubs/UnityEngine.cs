@@ -462,7 +462,7 @@ namespace UnityEngine
                 {
                     field.SetValue(component, Array.CreateInstance(type.GetElementType(), 0));
                 }
-                else if (type.IsClass && (type.Attributes & TypeAttributes.Serializable) != 0)
+                else if (type.IsClass && type.IsDefined(typeof(SerializableAttribute), false))
                 {
                     field.SetValue(component, Activator.CreateInstance(type));
                 }
