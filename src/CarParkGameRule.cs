@@ -543,9 +543,11 @@ public class CarParkGameRule : MonoBehaviour {
         }
 
         currentLevelGoodsRation = Main.Sington().GetNowLevelData(Main.Sington().GetUserData().nowlevel).itemBounsRatio;
-        // Assumes data exists for the next level; OnNextLevel checks for null but this line does
-        // not.
-        Main.Sington().GetNowLevelData(Main.Sington().GetUserData().nowlevel + 1).isunlcok = true;
+        // The last level has no next level to unlock, as OnNextLevel also checks.
+        if (Main.Sington().GetNowLevelData(Main.Sington().GetUserData().nowlevel + 1) != null)
+        {
+            Main.Sington().GetNowLevelData(Main.Sington().GetUserData().nowlevel + 1).isunlcok = true;
+        }
 
         // The goods bonus counts the goods delivered at CheckGoodsCount, on screen and in the coins
         // added alike.

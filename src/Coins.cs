@@ -22,8 +22,9 @@ public class Coins : MonoBehaviour {
 
     /// <summary>
     /// Walks left from the decimal point or the end of the string and inserts a separator every
-    /// targetSeparatedCount digits. For example "1234567.89" becomes "1,234,567.89". Inserting at i
-    /// only shifts the characters to its right, so lower indices stay valid.
+    /// targetSeparatedCount digits, none after a leading minus. For example "1234567.89" becomes
+    /// "1,234,567.89" and "-123" stays as it is. Inserting at i only shifts the characters to its
+    /// right, so lower indices stay valid.
     /// </summary>
     public static string ToSeparatedNumber(string targetString, int targetSeparatedCount = 3, string targetSeparatedString = ",")
     {
@@ -42,7 +43,7 @@ public class Coins : MonoBehaviour {
         {
             tempIndex++;
 
-            if (tempIndex % targetSeparatedCount == 0 && tempIndex != 0 && i != 0)
+            if (tempIndex % targetSeparatedCount == 0 && tempIndex != 0 && i != 0 && targetString[i - 1] != '-')
             {
                 Debug.Log("temp" + " : " + tempIndex + " Index : " + i);
                 tempString = tempString.Insert(i, targetSeparatedString);

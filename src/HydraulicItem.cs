@@ -439,6 +439,11 @@ public class HydraulicItem : JointItem
 
         if (itemSupportRotationTarget.Length > 0 )
         {
+            // As in Start, a Word3D item continues from its root's rotation, not its position.
+            if (hydraulicType == HydraulicType.Word3D)
+            {
+                actionCurrentValue = itemSupportRoot.localRotation.eulerAngles;
+            }
             FreshItem();
         }
     }

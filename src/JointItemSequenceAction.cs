@@ -79,6 +79,15 @@ public class JointItemSequenceAction : MonoBehaviour
                 }
             }
         }
+        else
+        {
+            // With no steps to wait for, the run ends at once.
+            inSequenceActionState = false;
+            if (sequenceActionCallBack != null)
+            {
+                sequenceActionCallBack();
+            }
+        }
     }
 
     public void SequenceActionFinish(GameObject item)

@@ -133,7 +133,14 @@ public class LoaderAnimator : MonoBehaviour
         // Detaching keeps the goal fixed in the world as the car moves.
         targetAiPosition.parent = null;
         RotationWheel(targetOffset, moveDuration);
-        loaderJointAnimator.aiControl.BeginMoveTargetPosition(targetAiPosition, forwardAndBackwardPointCondition, FinishCarForward);
+        loaderJointAnimator.aiControl.BeginMoveTargetPosition(targetAiPosition, forwardAndBackwardPointCondition, () =>
+        {
+            FinishCarForward();
+            if (callBack != null)
+            {
+                callBack();
+            }
+        });
     }
 
     public void FinishCarForward()
@@ -173,7 +180,14 @@ public class LoaderAnimator : MonoBehaviour
         targetAiPosition.position = targetOpenContainerPosition;
         targetAiPosition.parent = null;
         RotationWheel(-targetOffset, moveDuration);
-        loaderJointAnimator.aiControl.BeginMoveTargetPosition(targetAiPosition, forwardAndBackwardPointCondition, FinishCarBackward);
+        loaderJointAnimator.aiControl.BeginMoveTargetPosition(targetAiPosition, forwardAndBackwardPointCondition, () =>
+        {
+            FinishCarBackward();
+            if (callBack != null)
+            {
+                callBack();
+            }
+        });
         carForwardOrBackward = true;
     }
 

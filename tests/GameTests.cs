@@ -281,6 +281,15 @@ public class GameTests
         Assert.Null(GameObject.Find("WinOverButton"));
         Host.Run(2.5f);
         Assert.NotNull(GameObject.Find("WinOverButton"));
+
+        // Level 4, the last in the table, has no next level to unlock and still pays: 2 stars × 80
+        // and 2 goods × 20.
+        scene = UnloadAtTheEnd(2);
+        Main.Sington().GetUserData().nowlevel = 4;
+        scene.Command("click PressUnloadBtn");
+        Host.Run(4);
+        Assert.Equal("200", scene.rule.uiCtrl.totalBonus.text);
+        Assert.Equal(200, Main.Sington().GetUserData().money);
     }
 
     [Fact]

@@ -73,6 +73,21 @@ public class JointTests
         Assert.True(GameTests.Near(new Vector3(0, -1.414f, 1.414f), cylinder.itemSupportTarget.position));
         Assert.InRange(Vector3.Angle(cylinder.itemSupportRoot.forward, aim), 0, 0.1f);
         Assert.InRange(Vector3.Angle(cylinder.itemSupportTarget.forward, aim), 0, 0.1f);
+
+        // Started after the arm turned, a Word3D item takes a small step from its root's rotation
+        // (30° about x).
+        HydraulicItem word3D = new GameObject("Word3D").AddComponent<HydraulicItem>();
+        word3D.itemSupportRoot = word3D.transform;
+        word3D.itemSupportTarget = cylinder.itemSupportTarget;
+        word3D.itemSupportRotationTarget = new[] { arm };
+        word3D.itemSupportRotationTargetCurrentValue = new float[1];
+        word3D.hydraulicType = HydraulicType.Word3D;
+        word3D.zAxis = true;
+        word3D.actionDirection = 1;
+        word3D.transform.localPosition = new Vector3(0, 1, 0);
+        word3D.transform.localRotation = Quaternion.Euler(30, 0, 0);
+        word3D.Init();
+        Assert.InRange(Vector3.Angle(new Vector3(0, -0.5f, 0.866f), word3D.transform.forward), 0, 10);
     }
 
     [Fact]
