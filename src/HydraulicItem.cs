@@ -72,6 +72,16 @@ public abstract class JointItem:MonoBehaviour
             return actionCurrentValue.z;
         }
     }
+
+    /// <summary>
+    /// 当前位置百分比
+    /// </summary>
+    /// <returns></returns>
+    public int GetCurrentValuePercent()
+    {
+        // Limits 0..2 with value 0.5 give 25; equal limits make the division undefined.
+        return (int)(Mathf.Clamp01((GetCurrentValue() - actionLimit.x) / (actionLimit.y - actionLimit.x)) * 100);
+    }
 }
 
 /// <summary>
@@ -499,16 +509,6 @@ public class HydraulicItem : JointItem
                 endActionCallBack(this.gameObject);
             }
         }
-    }
-
-    /// <summary>
-    /// 当前位置百分比
-    /// </summary>
-    /// <returns></returns>
-    public int GetCurrentValuePercent()
-    {
-        // Limits 0..2 with value 0.5 give 25; equal limits make the division undefined.
-        return (int)(Mathf.Clamp01((GetCurrentValue() - actionLimit.x) / (actionLimit.y - actionLimit.x)) * 100);
     }
 
     public void SetPercentValue(int percent)

@@ -104,11 +104,6 @@ public class RotationItem : JointItem
         FreshItem();
     }
 
-    public int GetCurrentValuePercent()
-    {
-        return (int)(Mathf.Clamp01((GetCurrentValue() - actionLimit.x) / (actionLimit.y - actionLimit.x)) * 100);
-    }
-
     public void SetPercentValue(int percent)
     {
         SetCurrentValue((actionLimit.y - actionLimit.x) * Mathf.Clamp(percent, 0, 100) / 100 + actionLimit.x);
