@@ -118,13 +118,11 @@ public class CarParkGameRule : MonoBehaviour {
         roadMapCreator.CreatLevel();
         manyPos = levelObjectParent.GetComponent<ManyPos>();
 
-        // Load must run before carstarPositionObject, carPos and carRotation are read just below.
+        // Load must run before carPos and carRotation are read just below.
         manyPos.Load();
 
         StartFinalPointLoad = GameObject.Find("StartFinalPointLoad");
         EndFinalPointLoad = GameObject.Find("EndFinalPointLoad");
-
-        GameObject carStartPosition = manyPos.carstarPositionObject;
 
         GameObject truckObject = Instantiate(Resources.Load("Bus/" + Main.Sington().GetUserData().nowcar)) as GameObject;
         userCar = truckObject.GetComponent<RCCCarControllerV2>();
@@ -236,8 +234,6 @@ public class CarParkGameRule : MonoBehaviour {
     /// </summary>
     public void CheckMissionType()
     {
-        Transform OriginUP1 = userCar.transform.FindChild("UnloadPosition1");
-        Transform OriginUP2 = userCar.transform.FindChild("UnloadPosition2");
         targetLoadPosition = GameObject.Find("LoadPosition");
 
         if (StartFinalPointLoad == null)
@@ -393,7 +389,7 @@ public class CarParkGameRule : MonoBehaviour {
     private void GoodChange(NotificationCenter.Notification note)
     {
         nowGoods = ((GoodTriger)note.sender).totleGoods;
-        uiCtrl.FreashGoodData(" " + ((GoodTriger)note.sender).totleGoods + " t");
+        uiCtrl.FreashGoodData(" " + nowGoods + " t");
     }
 
     private void ShowGoodLoseOver()
