@@ -107,9 +107,9 @@ public class CarParkUICtrl : MonoBehaviour {
     /// </summary>
     void FreashTime()
     {
-        int all = (int)(gameRule.time / 60);
-        int left = (int)(gameRule.time - all * 60);
+        int minutes = (int)(gameRule.time / 60);
+        int seconds = (int)(gameRule.time - minutes * 60);
 
-        gameTimeText.text = all.ToString("00") + ":" + left.ToString("00");
+        gameTimeText.text = minutes.ToString("00") + ":" + seconds.ToString("00");
     }
 }

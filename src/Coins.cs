@@ -32,14 +32,14 @@ public class Coins : MonoBehaviour {
 
         int tempIndex = 0;
 
-        int tempLastIndexOfLine = targetString.LastIndexOf(".");
+        int tempLastIndexOfPoint = targetString.LastIndexOf(".");
 
-        if (tempLastIndexOfLine == -1)
+        if (tempLastIndexOfPoint == -1)
         {
-            tempLastIndexOfLine = targetString.Length;
+            tempLastIndexOfPoint = targetString.Length;
         }
 
-        for (int i = tempLastIndexOfLine - 1; i >= 0; i--)
+        for (int i = tempLastIndexOfPoint - 1; i >= 0; i--)
         {
             tempIndex++;
 
