@@ -609,7 +609,7 @@ public class CarParkGameRule : MonoBehaviour {
         if (targetFollowData.isFirstPerson)
         {
             // The nested CameraNextChange has already set a camera, but execution continues and
-            // line 552 sets the camera again from the index as it is now.
+            // the ChangeCameraByName call below sets the camera again from the index as it is now.
             if (!userCar.canControl && targetFollowData.name.Contains("Truck"))
             {
                 CameraNextChange();
@@ -774,7 +774,7 @@ public class CarParkGameRule : MonoBehaviour {
         FadeEffect.DoFade(0.5f, null, string.Empty, 0.5f);
     }
 
-    public void HideArrow(NotificationCenter.Notification noe)
+    public void HideArrow(NotificationCenter.Notification note)
     {
         arrowTrigger.GetArrowComponent.followtarget = null;
         arrowTrigger.GetArrowComponent.target = null;
